@@ -479,7 +479,7 @@ namespace EscanerDNI
    try 
    {
     // Create a TextWriter.
-    TextWriter tw = new StreamWriter(sourcePath);
+    TextWriter tw = new StreamWriter(sourcePath, false, System.Text.Encoding.GetEncoding("ISO-8859-1"));
     tw.WriteLine("<?xml version=\"1.0\" encoding=\"ISO-8859-1\" ?> ");
     tw.WriteLine("<Documento>  ");
     string sVal;
