@@ -258,6 +258,7 @@ namespace EscanerDNI
    // 
    // m_cbTipoDoc
    // 
+   this.m_cbTipoDoc.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
    this.m_cbTipoDoc.Items.AddRange(new object[] {
              "Autodetectar",
              "Imagen",
@@ -310,7 +311,7 @@ namespace EscanerDNI
    // 
    // m_lstResults
    // 
-   this.m_lstResults.Location = new System.Drawing.Point(8, 186);
+   this.m_lstResults.Location = new System.Drawing.Point(8, 391);
    this.m_lstResults.Name = "m_lstResults";
    this.m_lstResults.Size = new System.Drawing.Size(508, 186);
    this.m_lstResults.TabIndex = 3;
@@ -337,7 +338,7 @@ namespace EscanerDNI
    // Form1
    // 
    this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
-   this.ClientSize = new System.Drawing.Size(526, 391);
+   this.ClientSize = new System.Drawing.Size(526, 583);
    this.Controls.Add(this.m_axDltIdAx);
    this.Controls.Add(this.m_picImages);
    this.Controls.Add(this.m_lstResults);
@@ -449,10 +450,11 @@ namespace EscanerDNI
    m_btSalvarXML.Enabled = false;
    m_picImages.Image = null;
 
-   // This path has no synchronous retry. Any result other than DLT_SUCCESS or DLT_CANCELED,
-   // DLT_WAITING included, is shown as an error.
+   // As for the identity document, DLT_WAITING is followed by the same request in synchronous mode.
    int resu=m_axDltIdAx.DLTGetDocument(DLT_DOCUMENT_PASSPORT,
             DLT_ASYNCHRONOUS);
+   if (resu == DLT_WAITING)
+    resu = m_axDltIdAx.DLTGetDocument(DLT_DOCUMENT_PASSPORT, DLT_SYNCHRONOUS);
    if (resu != DLT_SUCCESS)
    {
     if (resu == DLT_CANCELED)

@@ -16,6 +16,8 @@ namespace AxDltIdAx3Lib
  public class AxDltIdAx : Control, ISupportInitialize
  {
   private const int DLT_SUCCESS = 0;
+  private const int DLT_WAITING = 1;
+  private const int DLT_SYNCHRONOUS = 0;
   private const int DLT_DOCUMENT_UNKNOWN = 0;
   private const int DLT_SOURCE_SELECT = 6;
   private const int DLT_CONFIGURE_SERVER = 7;
@@ -54,11 +56,13 @@ namespace AxDltIdAx3Lib
   }
 
   /// <summary>
-  /// Reads the document on the scanner at once, in either mode, so it never returns DLT_WAITING.
-  /// The fields are kept for the getters only on success.
+  /// An asynchronous request only starts the read and returns DLT_WAITING; a synchronous one reads
+  /// the document on the scanner. The fields are kept for the getters only on success.
   /// </summary>
   public int DLTGetDocument(int tipo, int modo)
   {
+   if (modo != DLT_SYNCHRONOUS)
+    return DLT_WAITING;
    string escaner = Escaner();
    if (!Directory.Exists(escaner))
     return ERROR_SIN_ESCANER;

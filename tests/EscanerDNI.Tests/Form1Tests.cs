@@ -148,6 +148,8 @@ namespace EscanerDNI.Tests
    Assert.True(Campo<Button>("m_btSalvarXML").Enabled);
    Assert.Equal(10, AnchoImagen());
    Assert.Equal(PictureBoxSizeMode.StretchImage, Campo<PictureBox>("m_picImages").SizeMode);
+   Rectangle lista = Campo<ListBox>("m_lstResults").Bounds;
+   Assert.True(m_form.ClientRectangle.Contains(lista) && !Campo<PictureBox>("m_picImages").Bounds.IntersectsWith(lista));
   }
 
   [Fact]
@@ -166,6 +168,15 @@ namespace EscanerDNI.Tests
     Escanear(3));
    Assert.False(Campo<Button>("m_btSalvarXML").Enabled);
    Assert.Null(Campo<PictureBox>("m_picImages").Image);
+   // Typing "DNI" in the combo, as it reaches Mono's edit box textbox_ctrl when the combo has one.
+   Control edicion = (Control)typeof(ComboBox).GetField("textbox_ctrl", Privado).GetValue(Campo<ComboBox>("m_cbTipoDoc"));
+   if (edicion != null)
+   {
+    typeof(Control).GetMethod("OnKeyPress", Privado).Invoke(edicion, new object[] { new KeyPressEventArgs('D') });
+    edicion.Text = "DNI";
+   }
+   Documento(2, "numero_documento=X", cara);
+   Assert.Empty(Pulsar("m_btDocId_Click"));
   }
 
   [Fact]
