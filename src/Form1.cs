@@ -429,9 +429,9 @@ namespace EscanerDNI
    // The asynchronous call is tried first. If it reports DLT_WAITING, the same document type is
    // requested again in synchronous mode, so ShowResults only runs once the component has a
    // finished result.
-   int resu = m_axDltIdAx.DLTGetDocument(tableTipoDoc[m_cbTipoDoc.SelectedIndex], (int)DLT_ASYNCHRONOUS);
+   int resu = m_axDltIdAx.DLTGetDocument(tableTipoDoc[m_cbTipoDoc.SelectedIndex], DLT_ASYNCHRONOUS);
    if (resu == DLT_WAITING)
-    resu = m_axDltIdAx.DLTGetDocument(tableTipoDoc[m_cbTipoDoc.SelectedIndex], (int)DLT_SYNCHRONOUS);
+    resu = m_axDltIdAx.DLTGetDocument(tableTipoDoc[m_cbTipoDoc.SelectedIndex], DLT_SYNCHRONOUS);
    if (resu != DLT_SUCCESS)
    {
     // A cancel returns quietly. The save button stays disabled and the picture stays cleared from
