@@ -475,13 +475,13 @@ namespace EscanerDNI
     Environment.Exit(1);	 
   }
 
-  private bool CreateXMLFile(string sourcePath)
+  private bool CreateXMLFile(string targetPath)
   {
    bool bRet=true;
    try 
    {
     // Create a TextWriter.
-    TextWriter tw = new StreamWriter(sourcePath, false, System.Text.Encoding.GetEncoding("ISO-8859-1"));
+    TextWriter tw = new StreamWriter(targetPath, false, System.Text.Encoding.GetEncoding("ISO-8859-1"));
     tw.WriteLine("<?xml version=\"1.0\" encoding=\"ISO-8859-1\" ?> ");
     tw.WriteLine("<Documento>  ");
     string sVal;
